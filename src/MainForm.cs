@@ -360,8 +360,6 @@ namespace KrizovkyDesktop
             };
             topPanel.Controls.Add(btnLogin);
 
-            this.Controls.Add(topPanel);
-
             SplitContainer splitContainer = new SplitContainer
             {
                 Dock = DockStyle.Fill,
@@ -429,6 +427,9 @@ namespace KrizovkyDesktop
 
             splitContainer.Panel2.Controls.Add(cluesPanel);
             this.Controls.Add(splitContainer);
+            // Added after the fill container, so the top panel is laid out first and the split
+            // container gets only the space below it.
+            this.Controls.Add(topPanel);
         }
 
         private void ApplyLanguage()
