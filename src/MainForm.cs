@@ -787,7 +787,13 @@ namespace KrizovkyDesktop
                                 // comparisons do not depend on the case typed.
                                 char val = char.ToUpper(tb.Text[0]);
                                 cell.UserChar = val;
-                                tb.Text = val.ToString();
+                                if (tb.Text != val.ToString())
+                                {
+                                    // Setting the uppercased text raises TextChanged again, and
+                                    // that call moves focus and checks completion once.
+                                    tb.Text = val.ToString();
+                                    return;
+                                }
                                 MoveFocusNext(currR, currC);
                                 CheckPuzzleComplete();
                             }
