@@ -208,6 +208,7 @@ namespace KrizovkyDesktop
                 if (!isLoggedIn && puzzleCombo.SelectedIndex > 0)
                 {
                     var strings = LocalizationManager.Get(currentLang);
+                    int chosen = puzzleCombo.SelectedIndex;
                     MessageBox.Show(strings.TrialNotice, strings.AppTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
                     ShowLoginDialog();
                     if (!isLoggedIn)
@@ -217,6 +218,10 @@ namespace KrizovkyDesktop
                         puzzleCombo.SelectedIndex = 0;
                         return;
                     }
+                    // Signing in reloads the puzzle list at #1, so the chosen puzzle is selected
+                    // again and that nested call shows it.
+                    puzzleCombo.SelectedIndex = chosen;
+                    return;
                 }
                 SelectPuzzleFromCombo();
             };
