@@ -17,6 +17,7 @@ namespace KrizovkyDesktop.Tests
     internal sealed class App : IDisposable
     {
         public readonly MainForm Form = new MainForm();
+        private readonly Timer watch = Ui.Watch();
 
         public App()
         {
@@ -26,7 +27,9 @@ namespace KrizovkyDesktop.Tests
 
         public void Dispose()
         {
+            watch.Dispose();
             Form.Dispose();
+            Ui.Check();
         }
 
         public Panel TopPanel => Form.Controls.OfType<Panel>().Single();
@@ -90,16 +93,18 @@ namespace KrizovkyDesktop.Tests
             Find<Button>(login, "Přihlásit se").PerformClick();
         }
 
+        private static Action<Form>[] handlers = new Action<Form>[0];
+        private static List<Form> handled = new List<Form>();
+        private static List<string> seen = new List<string>();
+        private static Exception error;
+
         /// <summary>
-        /// Runs open, which may show modal dialogs: each dialog that appears goes to the next
-        /// handler, which acts in it and closes it. Fails on a dialog that no handler expects and
-        /// on a handler left without its dialog. Returns the dialogs' texts and messages.
+        /// Started with each App: hands each modal dialog that appears to the next handler given
+        /// to Modal, which acts in it and closes it. A dialog that no handler expects is closed
+        /// and fails the test, so a broken job fails instead of hanging.
         /// </summary>
-        public static List<string> Modal(Action open, params Action<Form>[] handlers)
+        public static Timer Watch()
         {
-            var seen = new List<string>();
-            var handled = new HashSet<Form>();
-            Exception error = null;
             var timer = new Timer { Interval = 40 };
             timer.Tick += (s, e) => {
                 var dlg = Application.OpenForms.Cast<Form>().ToList().LastOrDefault(f => f.Modal && f.Visible && !handled.Contains(f));
@@ -122,16 +127,37 @@ namespace KrizovkyDesktop.Tests
                 }));
             };
             timer.Start();
+            return timer;
+        }
+
+        /// <summary>Fails with the first error met in a dialog since the last check.</summary>
+        public static void Check()
+        {
+            var ex = error;
+            error = null;
+            if (ex != null) throw new Exception("In a dialog: " + ex.Message, ex);
+        }
+
+        /// <summary>
+        /// Runs open, giving the dialogs it shows to these handlers in turn; fails when one is
+        /// left without its dialog. Returns the dialogs' messages or titles.
+        /// </summary>
+        public static List<string> Modal(Action open, params Action<Form>[] expected)
+        {
+            handlers = expected;
+            handled = new List<Form>();
+            seen = new List<string>();
             try
             {
                 open();
             }
             finally
             {
-                timer.Dispose();
+                handlers = new Action<Form>[0];
+                handled = new List<Form>();
             }
-            if (error != null) throw new Exception("In a dialog: " + error.Message, error);
-            Assert.Equal(handlers.Length, handled.Count);
+            Check();
+            Assert.Equal(expected.Length, seen.Count);
             return seen;
         }
     }
