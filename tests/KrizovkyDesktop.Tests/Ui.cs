@@ -6,9 +6,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
-// WinForms wants one thread: the tests run one after another.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace KrizovkyDesktop.Tests
 {
     /// <summary>
