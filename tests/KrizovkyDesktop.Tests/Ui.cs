@@ -33,7 +33,6 @@ namespace KrizovkyDesktop.Tests
         public ComboBox Lang => TopPanel.Controls.OfType<ComboBox>().ElementAt(0);
         public ComboBox Level => TopPanel.Controls.OfType<ComboBox>().ElementAt(1);
         public ComboBox Puzzle => TopPanel.Controls.OfType<ComboBox>().ElementAt(2);
-        public Label Status => TopPanel.Controls.OfType<Label>().ElementAt(1);
         public Panel Grid => (Panel)Form.Controls.OfType<SplitContainer>().Single().Panel1.Controls[0];
         public Control Clues => Form.Controls.OfType<SplitContainer>().Single().Panel2.Controls[0];
         public ListBox Across => Clues.Controls.OfType<ListBox>().Last();
