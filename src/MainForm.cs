@@ -933,8 +933,9 @@ namespace KrizovkyDesktop
                 for (int c = 0; c < currentPuzzle.Cols; c++)
                 {
                     var cell = currentPuzzle.Grid[r, c];
-                    // Black and picture cells hold no expected letter and are skipped.
-                    if (!cell.IsBlack && string.IsNullOrEmpty(cell.Emoji))
+                    // Black and picture cells, and the space padding of short children's words,
+                    // hold no expected letter and are skipped.
+                    if (!cell.IsBlack && string.IsNullOrEmpty(cell.Emoji) && cell.ExpectedChar != ' ')
                     {
                         if (cell.UserChar == default(char) || cell.UserChar == ' ')
                         {

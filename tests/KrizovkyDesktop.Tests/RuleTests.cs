@@ -30,7 +30,7 @@ namespace KrizovkyDesktop.Tests
         }
 
         [Fact]
-        public void Completion_OneWrongLetterIsNotSolvedAndPicturesAreSkipped()
+        public void Completion_OneWrongLetterIsNotSolvedAndPicturesAndPaddingAreSkipped()
         {
             using (var app = new App())
             {
@@ -50,6 +50,17 @@ namespace KrizovkyDesktop.Tests
                     }
                 }, Ui.Ok);
                 Assert.Equal(new[] { "Výborně! Křížovka je správně vyřešena!" }, seen);
+
+                // "FA" leaves a third cell of space padding, which needs no letter.
+                app.Lang.SelectedItem = "HU";
+                words = new[] { "KUT", "MAC", "FA", "HAZ" };
+                seen = Ui.Modal(() => {
+                    for (int r = 0; r < 4; r++)
+                    {
+                        for (int c = 1; c <= words[r].Length; c++) app.Type(r, c, words[r][c - 1].ToString());
+                    }
+                }, Ui.Ok);
+                Assert.Single(seen);
             }
         }
 
