@@ -1754,10 +1754,12 @@ namespace KrizovkyDesktop
 
 
             var btnChatFr = new Button { Text = "Chatovat s vybraným", Location = new Point(15, 295), Size = new Size(160, 30), BackColor = Color.FromArgb(2, 132, 199), ForeColor = Color.White, FlatStyle = FlatStyle.Flat };
-            // This only switches tabs. The recipient box is not set from the selected friend.
+            // The recipient rows keep the indices of friendsList, so the selected friend's row
+            // index is its recipient index.
             btnChatFr.Click += (s2, e2) => {
                 if (listFr.SelectedIndex >= 0)
                 {
+                    cmbRec.SelectedIndex = listFr.SelectedIndex;
                     tabs.SelectedTab = tabChat;
                 }
             };

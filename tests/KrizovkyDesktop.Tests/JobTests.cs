@@ -302,6 +302,10 @@ namespace KrizovkyDesktop.Tests
                     friends.SelectedIndex = 4;
                     Ui.Find<Button>(dlg, "Chatovat").PerformClick();
                     Assert.Equal(0, tabs.SelectedIndex);
+                    Assert.Equal("Petr (petr@example.cz)", recipient.Text);
+                    Ui.All(tabs.TabPages[0]).OfType<TextBox>().Single().Text = "Čau";
+                    Ui.Find<Button>(dlg, "Odeslat").PerformClick();
+                    Assert.EndsWith("] Já (Host) -> Petr (petr@example.cz): Čau", (string)chat.Items[2]);
                     dlg.Close();
                 });
             }
