@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -41,26 +43,19 @@ namespace KrizovkyDesktop.Tests
                     app.Type(at.X, at.Y, at == letters.Last() ? "X" : JobTests.Czech[at.X][at.Y].ToString());
                 }
 
-                app.Level.SelectedIndex = 0;
-                string[] words = { "PES", "KOT", "LES", "DUM" };
-                var seen = Ui.Modal(() => {
-                    for (int r = 0; r < 4; r++)
-                    {
-                        for (int c = 1; c <= 3; c++) app.Type(r, c, words[r][c - 1].ToString());
-                    }
-                }, Ui.Ok);
-                Assert.Equal(new[] { "Výborně! Křížovka je správně vyřešena!" }, seen);
-
-                // "FA" leaves a third cell of space padding, which needs no letter.
-                app.Lang.SelectedItem = "HU";
-                words = new[] { "KUT", "MAC", "FA", "HAZ" };
-                seen = Ui.Modal(() => {
+                // Types each children's row's letters after its picture.
+                Func<string[], List<string>> solve = words => Ui.Modal(() => {
                     for (int r = 0; r < 4; r++)
                     {
                         for (int c = 1; c <= words[r].Length; c++) app.Type(r, c, words[r][c - 1].ToString());
                     }
                 }, Ui.Ok);
-                Assert.Single(seen);
+                app.Level.SelectedIndex = 0;
+                Assert.Equal(new[] { "Výborně! Křížovka je správně vyřešena!" }, solve(new[] { "PES", "KOT", "LES", "DUM" }));
+
+                // "FA" leaves a third cell of space padding, which needs no letter.
+                app.Lang.SelectedItem = "HU";
+                Assert.Single(solve(new[] { "KUT", "MAC", "FA", "HAZ" }));
             }
         }
 
