@@ -1413,8 +1413,12 @@ namespace KrizovkyDesktop
             var btnRestTicket = new Button { Text = "Obnovit ticket", Location = new Point(295, 405), Size = new Size(130, 32), BackColor = Color.FromArgb(51, 65, 85), ForeColor = Color.White, FlatStyle = FlatStyle.Flat };
             var btnDelTicket = new Button { Text = strings.DeleteTicket, Location = new Point(435, 405), Size = new Size(130, 32), BackColor = Color.FromArgb(185, 28, 28), ForeColor = Color.White, FlatStyle = FlatStyle.Flat };
 
+            // The tickets listed, in row order, so a row index finds its ticket even when one
+            // subject contains another.
+            var listedTickets = new List<DesktopSupportTicket>();
             Action refreshList = () => {
                 listTickets.Items.Clear();
+                listedTickets.Clear();
                 // The filter compares against the literal item texts added above, so renaming an
                 // item means changing both places.
                 string filter = cmbFilter.SelectedItem.ToString();
@@ -1435,6 +1439,7 @@ namespace KrizovkyDesktop
                         // rules.
                         string prefix = tk.IsArchived ? "[V archivu]" : tk.IsClosed ? "[Ukončen]" : "[Aktivní]";
                         listTickets.Items.Add($"{prefix} {tk.Subject}");
+                        listedTickets.Add(tk);
                     }
                 }
             };
@@ -1444,14 +1449,12 @@ namespace KrizovkyDesktop
             listTickets.SelectedIndexChanged += (s2, e2) => {
                 if (listTickets.SelectedIndex >= 0)
                 {
-                    string raw = listTickets.SelectedItem.ToString();
+                    var picked = listedTickets[listTickets.SelectedIndex];
                     DesktopSupportTicket selected = null;
                     foreach (var tk in supportTickets)
                     {
-                        // List rows hold only a status prefix and the subject, so a ticket is
-                        // found by its subject appearing in the row text. If two subjects match,
-                        // the ticket earlier in supportTickets wins.
-                        if (raw.Contains(tk.Subject))
+                        // The selected row's ticket is found by reference, not by its subject.
+                        if (tk == picked)
                         {
                             selected = tk;
                             break;
@@ -1481,12 +1484,12 @@ namespace KrizovkyDesktop
             btnCloseTicket.Click += (s2, e2) => {
                 if (listTickets.SelectedIndex >= 0)
                 {
-                    string raw = listTickets.SelectedItem.ToString();
+                    var picked = listedTickets[listTickets.SelectedIndex];
                     foreach (var tk in supportTickets)
                     {
                         // Closing clears the archive flag, so the ticket moves from the archive to
                         // the closed filter.
-                        if (raw.Contains(tk.Subject)) { tk.IsClosed = true; tk.IsArchived = false; break; }
+                        if (tk == picked) { tk.IsClosed = true; tk.IsArchived = false; break; }
                     }
                     refreshList();
                     txtDetails.Text = "Ticket byl označen jako ukončený.";
@@ -1496,12 +1499,12 @@ namespace KrizovkyDesktop
             btnArchTicket.Click += (s2, e2) => {
                 if (listTickets.SelectedIndex >= 0)
                 {
-                    string raw = listTickets.SelectedItem.ToString();
+                    var picked = listedTickets[listTickets.SelectedIndex];
                     foreach (var tk in supportTickets)
                     {
                         // Archiving also sets IsClosed, so a ticket restored from the archive must
                         // have both flags cleared, as btnRestTicket does.
-                        if (raw.Contains(tk.Subject)) { tk.IsArchived = true; tk.IsClosed = true; break; }
+                        if (tk == picked) { tk.IsArchived = true; tk.IsClosed = true; break; }
                     }
                     refreshList();
                     txtDetails.Text = "Ticket byl přesunut do archivu.";
@@ -1511,10 +1514,10 @@ namespace KrizovkyDesktop
             btnRestTicket.Click += (s2, e2) => {
                 if (listTickets.SelectedIndex >= 0)
                 {
-                    string raw = listTickets.SelectedItem.ToString();
+                    var picked = listedTickets[listTickets.SelectedIndex];
                     foreach (var tk in supportTickets)
                     {
-                        if (raw.Contains(tk.Subject)) { tk.IsClosed = false; tk.IsArchived = false; break; }
+                        if (tk == picked) { tk.IsClosed = false; tk.IsArchived = false; break; }
                     }
                     refreshList();
                     txtDetails.Text = "Ticket byl obnoven do aktivních.";
@@ -1524,12 +1527,11 @@ namespace KrizovkyDesktop
             btnDelTicket.Click += (s2, e2) => {
                 if (listTickets.SelectedIndex >= 0)
                 {
-                    string raw = listTickets.SelectedItem.ToString();
+                    var picked = listedTickets[listTickets.SelectedIndex];
                     for (int i = 0; i < supportTickets.Count; i++)
                     {
-                        // The ticket is matched by subject as in the details view, and only the
-                        // first match is removed.
-                        if (raw.Contains(supportTickets[i].Subject)) { supportTickets.RemoveAt(i); break; }
+                        // The ticket is matched by reference as in the details view.
+                        if (supportTickets[i] == picked) { supportTickets.RemoveAt(i); break; }
                     }
                     refreshList();
                     txtDetails.Text = "Ticket byl trvale smazán.";

@@ -320,16 +320,21 @@ namespace KrizovkyDesktop.Tests
                     var tabs = Ui.Find<TabControl>(dlg);
                     tabs.SelectedIndex = 1;
                     var boxes = Ui.All(tabs.TabPages[1]).OfType<TextBox>().ToList();
-                    boxes[0].Text = "Nová otázka";
+                    // The subject stands inside the older closed ticket's "Dotaz na obrázkové ikony".
+                    boxes[0].Text = "Dotaz";
                     boxes[1].Text = "Jak na to?";
                     Ui.All(tabs.TabPages[1]).OfType<ComboBox>().Single().SelectedIndex = 2;
                     Ui.Find<Button>(dlg, "Odeslat").PerformClick();
 
                     Assert.Equal(0, tabs.SelectedIndex);
                     var list = Ui.All(tabs.TabPages[0]).OfType<ListBox>().Single();
-                    Assert.Equal("[Aktivní] Nová otázka", list.Items[0]);
+                    var details = Ui.All(tabs.TabPages[0]).OfType<TextBox>().Single();
+                    Assert.Equal("[Aktivní] Dotaz", list.Items[0]);
                     list.SelectedIndex = 0;
-                    Assert.Contains("Způsob odpovědi: Na e-mail", Ui.All(tabs.TabPages[0]).OfType<TextBox>().Single().Text);
+                    Assert.Contains("Způsob odpovědi: Na e-mail", details.Text);
+                    Ui.All(tabs.TabPages[0]).OfType<ComboBox>().Single().SelectedIndex = 1;
+                    list.SelectedIndex = 0;
+                    Assert.Contains("Předmět: Dotaz na obrázkové ikony", details.Text);
                     dlg.Close();
                 }, Ui.Ok);
                 var tickets = (System.Collections.Generic.List<DesktopSupportTicket>)typeof(MainForm)
