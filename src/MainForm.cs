@@ -268,6 +268,8 @@ namespace KrizovkyDesktop
             };
             btnUnlock.Click += (s, e) => {
                 showErrors = true;
+                // The check button follows the state, so its next click hides the errors it shows.
+                btnCheckErrors.Text = LocalizationManager.Get(currentLang).HideErrors;
                 RefreshGridColors();
                 MessageBox.Show("Křížovka byla odemknuta k úpravám!", "Oprava křížovky", MessageBoxButtons.OK, MessageBoxIcon.Information);
             };
