@@ -716,9 +716,16 @@ namespace KrizovkyDesktop
 
         private void RenderGrid()
         {
-            // Old cell controls are dropped, but the letters entered live in CellData.UserChar, so
-            // zooming re-renders without losing them.
-            gridContainer.Controls.Clear();
+            // Old cell controls are disposed with the fonts they were given (black panels have
+            // none of their own), but the letters entered live in CellData.UserChar, so zooming
+            // re-renders without losing them.
+            while (gridContainer.Controls.Count > 0)
+            {
+                var old = gridContainer.Controls[0];
+                var oldFont = old is Panel ? null : old.Font;
+                old.Dispose();
+                oldFont?.Dispose();
+            }
             if (currentPuzzle == null) return;
 
             // Rows and Cols must match the Grid array bounds, since every cell is read below.
