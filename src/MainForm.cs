@@ -1037,6 +1037,7 @@ namespace KrizovkyDesktop
             dlg.Controls.Add(btnDoLogin);
 
             dlg.ShowDialog(this);
+            dlg.Dispose();
         }
 
         private void ShowLeaderboardDialog()
@@ -1105,6 +1106,7 @@ namespace KrizovkyDesktop
             dlg.Controls.Add(lv);
             dlg.Controls.Add(btnClose);
             dlg.ShowDialog(this);
+            dlg.Dispose();
         }
 
         private void ShowProfileDialog()
@@ -1222,6 +1224,7 @@ namespace KrizovkyDesktop
             dlg.Controls.Add(btnCloseBtn);
 
             dlg.ShowDialog(this);
+            dlg.Dispose();
         }
 
         private void ShowGdprDialog()
@@ -1290,6 +1293,7 @@ namespace KrizovkyDesktop
             dlg.Controls.Add(btnSupport);
             dlg.Controls.Add(btnClose);
             dlg.ShowDialog(this);
+            dlg.Dispose();
         }
 
         private void ShowEmbedDialog()
@@ -1374,6 +1378,7 @@ namespace KrizovkyDesktop
             dlg.Controls.Add(btnClose);
 
             dlg.ShowDialog(this);
+            dlg.Dispose();
         }
 
         private void ShowSupportDialog(string defaultSubject = "", string defaultEmail = "")
@@ -1620,6 +1625,7 @@ namespace KrizovkyDesktop
 
             dlg.Controls.Add(tabs);
             dlg.ShowDialog(this);
+            dlg.Dispose();
         }
 
         private void ShowMessagesDialog()
@@ -1814,6 +1820,7 @@ namespace KrizovkyDesktop
 
             dlg.Controls.Add(tabs);
             dlg.ShowDialog(this);
+            dlg.Dispose();
         }
     }
 }
