@@ -309,47 +309,47 @@ namespace KrizovkyDesktop
             topPanel.Controls.Add(btnZoomOut);
 
             // --- ROW 2: NAVIGATION RIBBON ---
-            int n2 = 14;
-            btnResumeLast = new Button { Location = new Point(n2, 52), Size = new Size(135, 28), BackColor = Color.FromArgb(16, 185, 129), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f, FontStyle.Bold) };
+            int ribbonX = 14;
+            btnResumeLast = new Button { Location = new Point(ribbonX, 52), Size = new Size(135, 28), BackColor = Color.FromArgb(16, 185, 129), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f, FontStyle.Bold) };
             btnResumeLast.Click += (s, e) => ResumeLastUnfinishedPuzzle();
             topPanel.Controls.Add(btnResumeLast);
-            n2 += 142;
+            ribbonX += 142;
 
-            btnLeaderboard = new Button { Location = new Point(n2, 52), Size = new Size(140, 28), BackColor = Color.FromArgb(51, 65, 85), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f) };
+            btnLeaderboard = new Button { Location = new Point(ribbonX, 52), Size = new Size(140, 28), BackColor = Color.FromArgb(51, 65, 85), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f) };
             btnLeaderboard.Click += (s, e) => ShowLeaderboardDialog();
             topPanel.Controls.Add(btnLeaderboard);
-            n2 += 146;
+            ribbonX += 146;
 
-            btnMessages = new Button { Location = new Point(n2, 52), Size = new Size(145, 28), BackColor = Color.FromArgb(51, 65, 85), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f) };
+            btnMessages = new Button { Location = new Point(ribbonX, 52), Size = new Size(145, 28), BackColor = Color.FromArgb(51, 65, 85), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f) };
             btnMessages.Click += (s, e) => ShowMessagesDialog();
             topPanel.Controls.Add(btnMessages);
-            n2 += 151;
+            ribbonX += 151;
 
-            btnSupport = new Button { Location = new Point(n2, 52), Size = new Size(145, 28), BackColor = Color.FromArgb(51, 65, 85), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f) };
+            btnSupport = new Button { Location = new Point(ribbonX, 52), Size = new Size(145, 28), BackColor = Color.FromArgb(51, 65, 85), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f) };
             btnSupport.Click += (s, e) => ShowSupportDialog();
             topPanel.Controls.Add(btnSupport);
-            n2 += 151;
+            ribbonX += 151;
 
-            btnGdpr = new Button { Location = new Point(n2, 52), Size = new Size(130, 28), BackColor = Color.FromArgb(51, 65, 85), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f) };
+            btnGdpr = new Button { Location = new Point(ribbonX, 52), Size = new Size(130, 28), BackColor = Color.FromArgb(51, 65, 85), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f) };
             btnGdpr.Click += (s, e) => ShowGdprDialog();
             topPanel.Controls.Add(btnGdpr);
-            n2 += 136;
+            ribbonX += 136;
 
-            btnEmbed = new Button { Location = new Point(n2, 52), Size = new Size(110, 28), BackColor = Color.FromArgb(51, 65, 85), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f) };
+            btnEmbed = new Button { Location = new Point(ribbonX, 52), Size = new Size(110, 28), BackColor = Color.FromArgb(51, 65, 85), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f) };
             btnEmbed.Click += (s, e) => ShowEmbedDialog();
             topPanel.Controls.Add(btnEmbed);
-            n2 += 116;
+            ribbonX += 116;
 
-            btnProfile = new Button { Location = new Point(n2, 52), Size = new Size(120, 28), BackColor = Color.FromArgb(51, 65, 85), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f) };
+            btnProfile = new Button { Location = new Point(ribbonX, 52), Size = new Size(120, 28), BackColor = Color.FromArgb(51, 65, 85), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f) };
             btnProfile.Click += (s, e) => {
                 // Guests are sent to sign in instead of seeing the profile.
                 if (isLoggedIn) ShowProfileDialog();
                 else ShowLoginDialog();
             };
             topPanel.Controls.Add(btnProfile);
-            n2 += 126;
+            ribbonX += 126;
 
-            btnLogin = new Button { Location = new Point(n2, 52), Size = new Size(100, 28), BackColor = Color.FromArgb(2, 132, 199), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f, FontStyle.Bold) };
+            btnLogin = new Button { Location = new Point(ribbonX, 52), Size = new Size(100, 28), BackColor = Color.FromArgb(2, 132, 199), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f, FontStyle.Bold) };
             btnLogin.Click += (s, e) => {
                 // Signing out returns to the guest name and re-applies the guest limits through
                 // ApplyLanguage and LoadPuzzle.
