@@ -87,21 +87,21 @@ namespace KrizovkyDesktop
             DesktopUiStrings pl = new DesktopUiStrings { AppTitle = "Krzyżówki", LanguageLabel = "Język", DifficultyLabel = "Poziom", Across = "Poziomo", Down = "Pionowo", CheckErrors = "Sprawdź błędy", HideErrors = "Ukryj błędy", Unlock = "Odblokuj", DirectionAcross = "Poziomo", DirectionDown = "Pionowo", MessagesAndFriends = "Wiadomości & Znajomi", SupportAndTickets = "Wsparcie & Zgłoszenia", Leaderboard = "Ranking", Profile = "Profil", Gdpr = "RODO & Prywatność", ResumeLast = "Niedokończona", Login = "Zaloguj", Logout = "Wyloguj", Close = "Zamknij", DiffChildren = "Dziecięca", DiffEasy = "Łatwa", DiffMedium = "Średnia", DiffHard = "Trudna", SolvedMessage = "Brawo! Krzyżówka rozwiązana!", TrialNotice = "Bez logowania dostępna jest tylko 1 krzyżówka próbna. Zaloguj się dla wszystkich!", EmbedWidget = "Widżet", DeleteTicket = "Usuń zgłoszenie", DeleteMessage = "Usuń wiadomość", ClearMessages = "Wyczyść historię" };
             map["PL"] = pl;
 
-            // This array is matched by index with subAllNames. Both must keep the same length and
-            // order. If the names array is shorter, the loop throws IndexOutOfRangeException. If
-            // it is longer, the extra names are ignored. For example, index 0 pairs "NL" with the
-            // first name.
-            string[] subAll = { "NL", "HU", "RO", "BG", "HR", "DA", "FI", "EL", "PT", "SV", "ET", "LV", "LT", "SL", "MT", "GA" };
-            string[] subAllNames = { "Kruiswoordraadsels", "Keresztrejtvény", "Rebusuri", "Кръстословици", "Križaljke", "Krydsord", "Ristikot", "Σταυρόλεξα", "Palavras Cruzadas", "Korsord", "Ristsõnad", "Krustvārdu mīklas", "Kryžiažodžiai", "Križanke", "Tisliba", "Crochfhocail" };
+            // This array is matched by index with englishBasedTitles. Both must keep the same
+            // length and order. If the titles array is shorter, the loop throws
+            // IndexOutOfRangeException. If it is longer, the extra titles are ignored. For example,
+            // index 0 pairs "NL" with the first title.
+            string[] englishBasedCodes = { "NL", "HU", "RO", "BG", "HR", "DA", "FI", "EL", "PT", "SV", "ET", "LV", "LT", "SL", "MT", "GA" };
+            string[] englishBasedTitles = { "Kruiswoordraadsels", "Keresztrejtvény", "Rebusuri", "Кръстословици", "Križaljke", "Krydsord", "Ristikot", "Σταυρόλεξα", "Palavras Cruzadas", "Korsord", "Ristsõnad", "Krustvārdu mīklas", "Kryžiažodžiai", "Križanke", "Tisliba", "Crochfhocail" };
 
             // Each of these languages gets its own instance with a native AppTitle, and every
             // other field is taken from the English set. For example, "HU" shows its own title but
             // "Leaderboard" and "Sign In".
-            for (int i = 0; i < subAll.Length; i++)
+            for (int i = 0; i < englishBasedCodes.Length; i++)
             {
                 DesktopUiStrings specific = new DesktopUiStrings
                 {
-                    AppTitle = subAllNames[i],
+                    AppTitle = englishBasedTitles[i],
                     LanguageLabel = en.LanguageLabel,
                     DifficultyLabel = en.DifficultyLabel,
                     Across = en.Across,
@@ -134,7 +134,7 @@ namespace KrizovkyDesktop
                 // Indexer assignment overwrites an existing key instead of throwing as Add would.
                 // If a code here repeats an earlier key in any letter case, the last assignment
                 // wins.
-                map[subAll[i]] = specific;
+                map[englishBasedCodes[i]] = specific;
             }
         }
 
