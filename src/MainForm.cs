@@ -562,7 +562,7 @@ namespace KrizovkyDesktop
                 p.Cols = 4;
                 p.Title = $"{strings.DiffChildren} {strings.AppTitle}";
                 p.Theme = "Obrázky a zvířátka";
-                p.Grid = new CellData[4, 4];
+                p.Grid = new CellData[p.Rows, p.Cols];
 
                 string[] animalEmojis = { "🐶", "🐱", "🌲", "🏠" };
                 string[] words;
@@ -592,7 +592,7 @@ namespace KrizovkyDesktop
                 else if (lang == "GA") words = new[] { "MAD", "CAT", "GRI", "TEAC" };
                 else words = new[] { "PES", "KOT", "LES", "DUM" };
 
-                for (int r = 0; r < 4; r++)
+                for (int r = 0; r < p.Rows; r++)
                 {
                     // Column 0 of each children's row holds the picture and carries the clue
                     // number, so it gets no text box.
@@ -616,7 +616,7 @@ namespace KrizovkyDesktop
                 // idx is zero-based, so the title shows it plus one.
                 p.Title = $"{diff} # {idx + 1}";
                 p.Theme = "Příroda, Geografie & Věda";
-                p.Grid = new CellData[5, 6];
+                p.Grid = new CellData[p.Rows, p.Cols];
 
                 string[] crossData;
                 if (lang == "EN")
@@ -693,9 +693,9 @@ namespace KrizovkyDesktop
                 }
 
                 // Each crossData entry is one grid row, so there must be exactly five of them.
-                for (int r = 0; r < 5; r++)
+                for (int r = 0; r < p.Rows; r++)
                 {
-                    for (int c = 0; c < 6; c++)
+                    for (int c = 0; c < p.Cols; c++)
                     {
                         // Row strings shorter than six characters are padded with black cells, and
                         // '#' marks a black cell.
