@@ -1463,18 +1463,7 @@ namespace KrizovkyDesktop
             listTickets.SelectedIndexChanged += (s2, e2) => {
                 if (listTickets.SelectedIndex >= 0)
                 {
-                    var picked = listedTickets[listTickets.SelectedIndex];
-                    DesktopSupportTicket selected = null;
-                    foreach (var tk in supportTickets)
-                    {
-                        // The selected row's ticket is found by reference, not by its subject.
-                        if (tk == picked)
-                        {
-                            selected = tk;
-                            break;
-                        }
-                    }
-
+                    var selected = listedTickets[listTickets.SelectedIndex];
                     if (selected != null)
                     {
                         var sb = new System.Text.StringBuilder();
@@ -1499,12 +1488,9 @@ namespace KrizovkyDesktop
                 if (listTickets.SelectedIndex >= 0)
                 {
                     var picked = listedTickets[listTickets.SelectedIndex];
-                    foreach (var tk in supportTickets)
-                    {
-                        // Closing clears the archive flag, so the ticket moves from the archive to
-                        // the closed filter.
-                        if (tk == picked) { tk.IsClosed = true; tk.IsArchived = false; break; }
-                    }
+                    // Closing clears the archive flag, so the ticket moves from the archive to the
+                    // closed filter.
+                    picked.IsClosed = true; picked.IsArchived = false;
                     refreshList();
                     txtDetails.Text = "Ticket byl označen jako ukončený.";
                 }
@@ -1514,12 +1500,9 @@ namespace KrizovkyDesktop
                 if (listTickets.SelectedIndex >= 0)
                 {
                     var picked = listedTickets[listTickets.SelectedIndex];
-                    foreach (var tk in supportTickets)
-                    {
-                        // Archiving also sets IsClosed, so a ticket restored from the archive must
-                        // have both flags cleared, as btnRestTicket does.
-                        if (tk == picked) { tk.IsArchived = true; tk.IsClosed = true; break; }
-                    }
+                    // Archiving also sets IsClosed, so a ticket restored from the archive must have
+                    // both flags cleared, as btnRestTicket does.
+                    picked.IsArchived = true; picked.IsClosed = true;
                     refreshList();
                     txtDetails.Text = "Ticket byl přesunut do archivu.";
                 }
@@ -1529,10 +1512,7 @@ namespace KrizovkyDesktop
                 if (listTickets.SelectedIndex >= 0)
                 {
                     var picked = listedTickets[listTickets.SelectedIndex];
-                    foreach (var tk in supportTickets)
-                    {
-                        if (tk == picked) { tk.IsClosed = false; tk.IsArchived = false; break; }
-                    }
+                    picked.IsClosed = false; picked.IsArchived = false;
                     refreshList();
                     txtDetails.Text = "Ticket byl obnoven do aktivních.";
                 }
@@ -1541,12 +1521,7 @@ namespace KrizovkyDesktop
             btnDelTicket.Click += (s2, e2) => {
                 if (listTickets.SelectedIndex >= 0)
                 {
-                    var picked = listedTickets[listTickets.SelectedIndex];
-                    for (int i = 0; i < supportTickets.Count; i++)
-                    {
-                        // The ticket is matched by reference as in the details view.
-                        if (supportTickets[i] == picked) { supportTickets.RemoveAt(i); break; }
-                    }
+                    supportTickets.Remove(listedTickets[listTickets.SelectedIndex]);
                     refreshList();
                     txtDetails.Text = "Ticket byl trvale smazán.";
                 }
