@@ -1619,7 +1619,7 @@ namespace KrizovkyDesktop
             var tabs = new TabControl { Dock = DockStyle.Fill };
 
             // --- TAB 1: Live Messages Chat ---
-            var tabChat = new TabPage($"Konverzace & Chat") { BackColor = Color.FromArgb(30, 41, 59) };
+            var tabChat = new TabPage("Konverzace & Chat") { BackColor = Color.FromArgb(30, 41, 59) };
 
             var lblRec = new Label { Text = "Příjemce:", Location = new Point(15, 15), AutoSize = true };
             var cmbRec = new ComboBox { Location = new Point(85, 12), Width = 300, DropDownStyle = ComboBoxStyle.DropDownList };
@@ -1629,7 +1629,7 @@ namespace KrizovkyDesktop
                     cmbRec.Items.Add($"{f.Name} ({f.Email})");
                 // Support is added after all friends, so friend rows keep the same indices as
                 // friendsList.
-                cmbRec.Items.Add($"Podpora (info@lanmeren.cz)");
+                cmbRec.Items.Add("Podpora (info@lanmeren.cz)");
                 if (cmbRec.Items.Count > 0) cmbRec.SelectedIndex = 0;
             };
             refreshRecipients();
