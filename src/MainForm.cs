@@ -1201,7 +1201,7 @@ namespace KrizovkyDesktop
                 }
             };
 
-            var btnCloseBtn = new Button
+            var btnClose = new Button
             {
                 Text = strings.Close,
                 Location = new Point(400, 390),
@@ -1210,7 +1210,7 @@ namespace KrizovkyDesktop
                 ForeColor = Color.White,
                 FlatStyle = FlatStyle.Flat
             };
-            btnCloseBtn.Click += (s2, e2) => dlg.Close();
+            btnClose.Click += (s2, e2) => dlg.Close();
 
             dlg.Controls.Add(lblInfo);
             dlg.Controls.Add(lblPassInfo);
@@ -1221,7 +1221,7 @@ namespace KrizovkyDesktop
             dlg.Controls.Add(txtConfP);
             dlg.Controls.Add(btnSavePass);
             dlg.Controls.Add(btnDelAcc);
-            dlg.Controls.Add(btnCloseBtn);
+            dlg.Controls.Add(btnClose);
 
             dlg.ShowDialog(this);
             dlg.Dispose();
