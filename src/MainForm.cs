@@ -1464,23 +1464,20 @@ namespace KrizovkyDesktop
                 if (listTickets.SelectedIndex >= 0)
                 {
                     var selected = listedTickets[listTickets.SelectedIndex];
-                    if (selected != null)
+                    var sb = new System.Text.StringBuilder();
+                    sb.AppendLine($"Předmět: {selected.Subject}");
+                    sb.AppendLine($"Stav: {(selected.IsArchived ? "V archivu" : selected.IsClosed ? "Ukončený" : "Aktivní")}");
+                    sb.AppendLine($"Způsob odpovědi: {selected.ReplyMethod}");
+                    sb.AppendLine();
+                    sb.AppendLine("Zpráva:");
+                    sb.AppendLine(selected.Message);
+                    if (!string.IsNullOrEmpty(selected.AdminReply))
                     {
-                        var sb = new System.Text.StringBuilder();
-                        sb.AppendLine($"Předmět: {selected.Subject}");
-                        sb.AppendLine($"Stav: {(selected.IsArchived ? "V archivu" : selected.IsClosed ? "Ukončený" : "Aktivní")}");
-                        sb.AppendLine($"Způsob odpovědi: {selected.ReplyMethod}");
                         sb.AppendLine();
-                        sb.AppendLine("Zpráva:");
-                        sb.AppendLine(selected.Message);
-                        if (!string.IsNullOrEmpty(selected.AdminReply))
-                        {
-                            sb.AppendLine();
-                            sb.AppendLine("Odpověď administrátora:");
-                            sb.AppendLine(selected.AdminReply);
-                        }
-                        txtDetails.Text = sb.ToString();
+                        sb.AppendLine("Odpověď administrátora:");
+                        sb.AppendLine(selected.AdminReply);
                     }
+                    txtDetails.Text = sb.ToString();
                 }
             };
 
